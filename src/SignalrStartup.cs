@@ -5,16 +5,25 @@ using Microsoft.AspNetCore.SignalR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Logging;
 using Sellerix.BackgroundTask;
+using Sellerix.Protocol.Http.Events;
 using Sellerix.Protocol.Http.Server;
+using Sellerix.Protocol.Types;
+using Sellerix.Protocol.Types.Interfaces;
 using Sellerix.SignalR.BaseHub.Hubs.Interfaces;
 using Sellerix.SignalR.DAL.Repository.NpgsqlEF.DBHelpers;
 using Sellerix.SignalR.DAL.Repository.NpgsqlEF.Extensions;
 using Sellerix.SignalR.Integration.Configuration;
+using Sellerix.SignalR.Integration.EventSenders;
+using Sellerix.SignalR.Integration.Helpers;
 using Sellerix.SignalR.Integration.HubFilter;
 using Sellerix.SignalR.Integration.Hubs;
 using Sellerix.SignalR.Integration.Hubs.Managers;
+using Sellerix.SignalR.Integration.Interfaces;
+using Sellerix.SignalR.Integration.Services;
+using Sellerix.SignalR.Interfaces;
 using Sellerix.Types.Interfaces;
 
 namespace Sellerix.SignalR.Integration;
@@ -30,6 +39,11 @@ public static class SignalrStartup
         Action<HubOptions> hubOptions = null) where TChangedDTO : IBaseDTO
     {
         services.AddSingleton<IHttpEventServer<TChangedDTO>, HttpEventServer<TChangedDTO>>();
+        services.TryAddSingleton<IProtocolSerializer, JsonProtocolSerializer>();
+        services.TryAddSingleton(new BaseHttpEvents());
+        services.AddSingleton<IEventSender<TChangedDTO>, EventSender<TChangedDTO>>();
+        services.AddScoped<IEventSenderAsync<TChangedDTO>, EventSenderAsync<TChangedDTO>>();
+        services.AddSingleton<IApiEventServer<TChangedDTO>, ApiEventServer<TChangedDTO>>();
         return AddSignalR(services, configuration, hubOptions);
     }
     
@@ -52,6 +66,8 @@ public static class SignalrStartup
         // scope's repositories and unit of work.
         services.AddScoped<IBaseHubManager<long, string, byte[]>, UserHubManager>();
         services.AddScoped<IHubConnectionService, BaseHub.Hubs.HubConnectionService>();
+        services.AddScoped<IGenericEventSenderAsync<byte[]>, EventSenderAsync>();
+        services.AddScoped<IConnectionServices, ConnectionServices>();
         services.AddSignalRDal(configuration);
 
 

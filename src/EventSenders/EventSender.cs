@@ -24,7 +24,7 @@ public class EventSender<TChangedDTO> : IEventSender<TChangedDTO> where TChanged
     /// </summary>
     public void SendUserEvent<TEventData>(long userId, TEventData eventData, CancellationToken cancellationToken, TChangedDTO? changePropertiesDto = default) where TEventData : IBaseResponse
     {
-        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string>>(
+        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string, byte[]>>(
             async (userHubManager, cts) =>
             {
                 // The response is converted inside the task, so eventData and the DTO must still
@@ -37,7 +37,7 @@ public class EventSender<TChangedDTO> : IEventSender<TChangedDTO> where TChanged
 
     public void SendGroupEvent<TEventData>(string groupId, TEventData eventData, TChangedDTO? changePropertiesDto = default) where TEventData : IBaseResponse
     {
-        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string>>(
+        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string, byte[]>>(
             async (userHubManager, cts) =>
             {
                 // Group sends never record missed events, since ProcessResponse returns only the
@@ -49,7 +49,7 @@ public class EventSender<TChangedDTO> : IEventSender<TChangedDTO> where TChanged
 
     public void SendAllEvent<TEventData>(TEventData eventData, TChangedDTO? changePropertiesDto = default) where TEventData : IBaseResponse
     {
-        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string>>(
+        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string, byte[]>>(
             async (userHubManager, cts) =>
             {
                 await userHubManager.SendAllEventAsync(_apiEventServer.ProcessResponse(eventData, changePropertiesDto), cts);
@@ -59,14 +59,14 @@ public class EventSender<TChangedDTO> : IEventSender<TChangedDTO> where TChanged
 
     public void JoinGroup(long userId, string groupId)
     {
-        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string>>(
+        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string, byte[]>>(
             async (userHubManager, cts) => { await userHubManager.JoinGroupAsync(userId, groupId, cts); }, 
             "JoinGroup", $"UserId:{userId} GroupId:{groupId}", 3000);
     }
 
     public void LeaveGroup(long userId, string groupId)
     {
-        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string>>(
+        _backgroundTaskHelper.Enqueue<IBaseHubManager<long, string, byte[]>>(
             async (userHubManager, cts) => { await userHubManager.TryLeaveGroupAsync(userId, groupId, cts); }, 
             "LeaveGroup", $"UserId:{userId} GroupId:{groupId}", 3000);
     }

@@ -1,5 +1,6 @@
 using Sellerix.SignalR.BaseHub.Hubs.Interfaces;
 using Sellerix.SignalR.DAL.Repository;
+using Sellerix.SignalR.Integration.Interfaces;
 using Sellerix.SignalR.Interfaces;
 
 namespace Sellerix.SignalR.Integration.Services;

@@ -1,0 +1,1 @@
+ExampleHost.Build(args).Run();
