@@ -54,7 +54,7 @@ public class EventSender<TChangedDTO> : IEventSender<TChangedDTO> where TChanged
             {
                 await userHubManager.SendAllEventAsync(_apiEventServer.ProcessResponse(eventData, changePropertiesDto), cts);
             },
-            "SendAllEvent_" + eventData.GetType().Name, $"All", 3000);
+            "SendAllEvent_" + eventData.GetType().Name, "All", 3000);
     }
 
     public void JoinGroup(long userId, string groupId)
